@@ -125,7 +125,7 @@ public class IncrementalManager : MonoBehaviour
     {
         optionPanel.SetActive(false);
         // Tab 3 still falls through, so it becomes the selected tab and RefreshIncrementalMenu
-        // shows the option panel.
+        // shows the option panel while the game waits.
         if (_id == 3)
         {
             ShowOptionPanel();
@@ -159,7 +159,7 @@ public class IncrementalManager : MonoBehaviour
         if (actualMenu == 3)
         {
             text_actualMoney.text = SaveManager.GetMoney().ToString();
-            optionPanel.SetActive(true);
+            ShowOptionPanel();
             return;
         }
         else

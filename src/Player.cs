@@ -246,6 +246,8 @@ public class Player : MonoBehaviour
             addSpeed -= Time.deltaTime;
         }
 
+        CheckUnderGround();
+
         if (playerControl == PlayerControl.Manual)
         {
             MovementManual();

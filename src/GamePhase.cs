@@ -1,0 +1,6 @@
+public enum GamePhase
+{
+    Waiting,
+    Playing,
+    ShowScore
+}
