@@ -56,8 +56,10 @@ while ((line = Console.ReadLine()) != null)
         case "wait":
             Scene.Run(numbers[0]);
             break;
-        default:
-            Input.mouseHeld |= words[0] == "press";
+        case "press":
+            Input.mouseHeld = true;
+            goto case "move";
+        case "move":
             Input.mousePosition = new Vector3(numbers[0], numbers[1], 0);
             break;
     }

@@ -66,6 +66,7 @@ namespace UnityEngine
                     inside &= origin[axis] > min[axis] && origin[axis] < max[axis];
                     if (step[axis] == 0)
                     {
+                        // Parallel to this pair of faces and outside them: a miss.
                         exit = origin[axis] < min[axis] || origin[axis] > max[axis] ? -1 : exit;
                         continue;
                     }
