@@ -28,7 +28,8 @@ public class JobTests
     }
 
     /// <summary>
-    /// Unloads the last scene and loads a new one over the saved game given, as a new run would.
+    /// Unloads the last scene and loads a new one over the saved game given (null keeps the one
+    /// saved), as a new run would.
     /// </summary>
     Scene Load(string _prefs = "")
     {
@@ -42,7 +43,11 @@ public class JobTests
         }
         if (_prefs != null)
         {
-            File.WriteAllText("PlayerPrefs.txt", _prefs);
+            PlayerPrefs.DeleteAll();
+            foreach (string[] pair in _prefs.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split('=')))
+            {
+                PlayerPrefs.SetString(pair[0], pair[1]);
+            }
         }
         Scene scene = Scene.Load();
         EventManager.OnPlayerDead += _player => deaths++;
@@ -79,6 +84,7 @@ public class JobTests
         menu.BuyIncrementalLevel();
         Assert.Equal("40", menu.text_actualMoney.text);
         Assert.Equal("等级.2", menu.text_incrementalLvl.text);
+        Assert.Contains("money=40", File.ReadAllLines("PlayerPrefs.txt"));
         menu = Load(null).menu;
         Assert.Equal("40", menu.text_actualMoney.text);
         Assert.Equal("等级.2", menu.text_incrementalLvl.text);

@@ -36,27 +36,37 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Kept in PlayerPrefs.txt in the working folder, a line a key: key=value.
+    /// Read from PlayerPrefs.txt in the working folder on first use, a line a key as key=value, and
+    /// written back there on each change.
     /// </summary>
     public static class PlayerPrefs
     {
         const string path = "PlayerPrefs.txt";
+        static Dictionary<string, string> prefs;
 
         static Dictionary<string, string> Load()
         {
-            var prefs = new Dictionary<string, string>();
-            foreach (string[] pair in (File.Exists(path) ? File.ReadAllLines(path) : new string[0]).Select(l => l.Split('=', 2)).Where(p => p.Length == 2))
+            if (prefs == null)
             {
-                prefs[pair[0].Trim()] = pair[1].Trim();
+                prefs = new Dictionary<string, string>();
+                foreach (string[] pair in (File.Exists(path) ? File.ReadAllLines(path) : new string[0]).Select(l => l.Split('=', 2)).Where(p => p.Length == 2))
+                {
+                    prefs[pair[0].Trim()] = pair[1].Trim();
+                }
             }
             return prefs;
         }
 
         static void Save(string _key, object _value)
         {
-            Dictionary<string, string> prefs = Load();
-            prefs[_key] = _value.ToString();
+            Load()[_key] = _value.ToString();
             File.WriteAllLines(path, prefs.Select(p => p.Key + "=" + p.Value));
+        }
+
+        public static void DeleteAll()
+        {
+            prefs = new Dictionary<string, string>();
+            File.Delete(path);
         }
 
         public static string GetString(string _key, string _default = "") => Load().TryGetValue(_key, out string value) ? value : _default;
