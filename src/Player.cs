@@ -64,7 +64,15 @@ public class Player : MonoBehaviour
         GetComponent<Collider>().enabled = false;
     }
 
-    
+    private void OnDestroy()
+    {
+        EventManager.OnInitialize -= OnInitialize;
+        EventManager.OnStartGame -= OnStartGame;
+        EventManager.OnGameOver -= OnGameOver;
+        EventManager.OnPlayerSpeedUp -= OnPlayerSpeedUp;
+        EventManager.OnMainPlayerCloseOf -= OnMainPlayerCloseOf;
+    }
+
 
     /// <summary>
     /// Searches inactive children too and returns the first match by name, or null if none matches.

@@ -73,12 +73,11 @@ public sealed class PointGeneratorCircle : PointGenerator
         float lineRadius = m_LineOffset;
         do
         {
-            // Example: radius 2 and m_PointOffset 1 give a step of 1/(π·2) ≈ 0.159 rad.
-            float lineLength = Mathf.PI * lineRadius;
-            float angleOffset = m_PointOffset / lineLength;
-            // Vector3.Angle is unsigned (0–180°), so directions mirrored across x share one base
-            // angle.
-            float baseAngle = Vector3.Angle(Vector2.right, m_Direction) * Mathf.Deg2Rad;
+            // An arc is the radius times its angle, so neighbours lie m_PointOffset apart along the
+            // ring. Example: radius 2 and m_PointOffset 1 give a step of 1/2 = 0.5 rad.
+            float angleOffset = m_PointOffset / lineRadius;
+            // The signed angle keeps a direction with negative y on its own side of x.
+            float baseAngle = Mathf.Atan2(m_Direction.y, m_Direction.x);
             float minAngle = baseAngle - (m_HalfAngle * Mathf.Deg2Rad);
             float maxAngle = baseAngle + (m_HalfAngle * Mathf.Deg2Rad);
             float angle = minAngle;

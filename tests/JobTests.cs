@@ -324,8 +324,10 @@ public class JobTests
     public void ScoresNamesAndCrownReadBack()
     {
         Player[] players = Load().players;
+        // A destroyed racer no longer hears the events.
+        Object.DestroyImmediate(players[2].gameObject);
         EventManager.OnMainPlayerCloseOf(Vector3.zero, 5);
-        Assert.All(players, p => Assert.Equal(5UL, p.GetScore()));
+        Assert.Equal(new[] { 5UL, 5UL, 0UL }, players.Select(p => p.GetScore()));
         players[1].SetPlayerName("Ana");
         players[1].SetPlayerScore(3);
         Assert.Equal(("Ana", 3), (players[1].GetPlayerName(), players[1].GetPlayerScore()));
@@ -335,10 +337,18 @@ public class JobTests
     [Fact]
     public void GeneratorsFillTheirShapesAndClearOldPointsOnStart()
     {
-        Transform[] shapes = Load().generators.Select(g => g.transform).ToArray();
-        Vector3[] circle = Enumerable.Range(0, shapes[0].childCount).Select(i => shapes[0].GetChild(i).localPosition).ToArray();
-        Assert.Equal(30, circle.Length);
-        Assert.All(circle, p => Assert.Contains(Mathf.RoundToInt(p.magnitude * 1000), new[] { 1000, 2000 }));
+        PointGenerator[] generators = Load().generators;
+        Transform[] shapes = generators.Select(g => g.transform).ToArray();
+        Vector3[] Circle() => Enumerable.Range(0, shapes[0].childCount).Select(i => shapes[0].GetChild(i).localPosition).ToArray();
+        // Points a unit apart along the half rings: 4 on radius 1 (a step of 1 rad), 7 on radius 2.
+        Assert.Equal(11, Circle().Length);
+        Assert.All(Circle(), p => Assert.Contains(Mathf.RoundToInt(p.magnitude * 1000), new[] { 1000, 2000 }));
+        Assert.All(Circle(), p => Assert.True(p.z >= -0.001f));
+        // A downward direction turns the half rings to negative z.
+        generators[0].Clear();
+        ((PointGeneratorCircle)generators[0]).m_Direction = new Vector2(0, -1);
+        generators[0].Generate();
+        Assert.All(Circle(), p => Assert.True(p.z <= 0.001f));
         Assert.Equal(8, shapes[1].childCount);
         Assert.Equal(new Vector3(-2, 0, -1), shapes[1].GetChild(0).localPosition);
         Vector3 noisy = shapes[2].GetChild(0).localPosition;

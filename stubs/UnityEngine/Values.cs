@@ -12,10 +12,6 @@ namespace UnityEngine
             x = _x;
             y = _y;
         }
-
-        public static Vector2 right => new Vector2(1, 0);
-
-        public static implicit operator Vector3(Vector2 _vector) => new Vector3(_vector.x, _vector.y, 0);
     }
 
     public struct Vector3
@@ -51,16 +47,6 @@ namespace UnityEngine
         public static Vector3 Lerp(Vector3 _from, Vector3 _to, float _t) => _from + (_to - _from) * Mathf.Clamp(_t, 0, 1);
 
         public static float Distance(Vector3 _a, Vector3 _b) => (_a - _b).magnitude;
-
-        /// <summary>
-        /// The unsigned angle between the two, in degrees.
-        /// </summary>
-        public static float Angle(Vector3 _from, Vector3 _to)
-        {
-            float lengths = _from.magnitude * _to.magnitude;
-            float cosine = lengths < 1e-15f ? 1 : (_from.x * _to.x + _from.y * _to.y + _from.z * _to.z) / lengths;
-            return (float)Math.Acos(Mathf.Clamp(cosine, -1, 1)) / Mathf.Deg2Rad;
-        }
 
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
@@ -132,6 +118,8 @@ namespace UnityEngine
         public static float Sin(float _radians) => (float)Math.Sin(_radians);
 
         public static float Cos(float _radians) => (float)Math.Cos(_radians);
+
+        public static float Atan2(float _y, float _x) => (float)Math.Atan2(_y, _x);
 
         public static float Clamp(float _value, float _min, float _max) => _value < _min ? _min : _value > _max ? _max : _value;
 
