@@ -102,7 +102,7 @@ public class IncrementalManager : MonoBehaviour
     void OnStartGame()
     {
         incrementalPanel.GetComponent<RectTransform>().DOKill();
-        incrementalPanel.GetComponent<RectTransform>().DOAnchorPosY(sizeYClosed, 1).SetEase(Ease.InOutQuint);
+        incrementalPanel.GetComponent<RectTransform>().DOAnchorPosY(sizeYClosed / 2f, 1).SetEase(Ease.InOutQuint);
         incrementalPanel.GetComponent<RectTransform>().DOSizeDelta(new Vector2(incrementalPanel.GetComponent<RectTransform>().sizeDelta.x, sizeYClosed), 1).SetEase(Ease.InOutQuint);
     }
     void OnFinishGame()

@@ -471,14 +471,13 @@ public class Player : MonoBehaviour
         transform.position = _position;
         direction = _direction;
 
-        // The OnPlayerSpeedUp invoke below also runs this player's own handler, which sets
-        // addSpeed to the plain Acceleration value.
-        addSpeed = IncrementalManager.Instance.GetIncrementalForce(IncrementalItem.Acceleration) * 1.2f;
-
         // Clears "waiting" on the animator after 0.01 s rather than at once.
         DOTween.Sequence().SetDelay(0.01f).OnComplete(() => { animator.SetBool("waiting", false);  });
 
         EventManager.OnPlayerSpeedUp.Invoke(this);
+
+        // Set after the invoke, whose own handler sets addSpeed to the plain Acceleration value.
+        addSpeed = IncrementalManager.Instance.GetIncrementalForce(IncrementalItem.Acceleration) * 1.2f;
 
         targetCheckPoint = null;
         lastTarget = null;

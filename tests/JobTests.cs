@@ -123,7 +123,7 @@ public class JobTests
         Scene.Run(0.5f);
         Assert.InRange(panel.sizeDelta.y, 21, 69);
         Scene.Run(0.55f);
-        Assert.Equal((20, 20), (panel.sizeDelta.y, panel.anchoredPosition.y));
+        Assert.Equal((20, 10), (panel.sizeDelta.y, panel.anchoredPosition.y));
         scene.gameManager.Initialize();
         Scene.Run(1.05f);
         Assert.Equal((70, 35), (panel.sizeDelta.y, panel.anchoredPosition.y));
@@ -314,7 +314,7 @@ public class JobTests
     {
         Player racer = Race(1, new Vector3(0, 0, 44));
         racer.Respawn(new Vector3(-10, 0, 20), Vector3.left);
-        Assert.Equal((new Vector3(-10, 0, 20), Vector3.left, 6f), (racer.transform.position, racer.GetDirection(), racer.addSpeed));
+        Assert.Equal((new Vector3(-10, 0, 20), Vector3.left, 6 * 1.2f), (racer.transform.position, racer.GetDirection(), racer.addSpeed));
         Frame();
         Place(racer, new Vector3(0, 0, 44));
         Assert.Equal(2, deaths);
