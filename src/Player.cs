@@ -73,7 +73,6 @@ public class Player : MonoBehaviour
         EventManager.OnMainPlayerCloseOf -= OnMainPlayerCloseOf;
     }
 
-
     /// <summary>
     /// Searches inactive children too and returns the first match by name, or null if none matches.
     /// </summary>
