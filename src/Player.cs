@@ -300,8 +300,6 @@ public class Player : MonoBehaviour
 
     private void MovementAutomatic()
     {
-        Vector3 dir = Vector3.zero;
-
         if (targetCheckPoint == null)
         {
             targetCheckPoint = AIPlayer.GetTarget(transform.position);
