@@ -213,15 +213,15 @@ public class IncrementalManager : MonoBehaviour
     }
     void CheckFirstLevelToBuy()
     {
-        int incrementalSum = 0;
+        int highestLevel = 0;
         // Skips the last menu entry, which is the option tab; the loop finds the highest upgrade
         // level.
         for (int i = 0; i < incrementalMenu.Length - 1; i++)
         {
-            incrementalSum = incrementalSum >= SaveManager.GetIncrementalLevel(i) ? incrementalSum : SaveManager.GetIncrementalLevel(i);
+            highestLevel = highestLevel >= SaveManager.GetIncrementalLevel(i) ? highestLevel : SaveManager.GetIncrementalLevel(i);
         }
         // The first-purchase hint only shows while every upgrade is at level 1 or lower.
-        if (incrementalSum > 1) return;
+        if (highestLevel > 1) return;
 
         for (int i = 0; i < incrementalMenu.Length - 1; i++)
         {
