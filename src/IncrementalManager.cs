@@ -245,7 +245,7 @@ public class IncrementalManager : MonoBehaviour
     public void BuyIncrementalLevel()
     {
         Debug.Log(text_actualMoney.text + "          " + nextIncrementalPrice[0].text);
-        SaveManager.SubMoney((GetIncrementalPrice(actualMenu, 1)));
+        SaveManager.SubMoney(GetIncrementalPrice(actualMenu, 1));
         SaveManager.AddIncrementalLevel(actualMenu);
         RefreshIncrementalMenu();
     }
