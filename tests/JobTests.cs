@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/JOBS.md, then the rules the jobs rest on, each through the example's
+/// One test for each job of the game, then the rules the jobs rest on, each through the example's
 /// scene driven by frames.
 /// </summary>
 public class JobTests
